@@ -72,8 +72,8 @@ namespace GRemote
             System.Drawing.Rectangle boundingrect = new Rectangle(0, 0, 10024, 300);
 
 
-            SizeF sizef = g.MeasureString(text, font, boundingrect);
-            SizeF sizef2 = g.MeasureString(text, font, sizetext);
+            SizeF sizef = g.MeasureString(text, font, boundingrect.Size);
+            SizeF sizef2 = g.MeasureString(text, font, sizetext.Size);
 
 
            

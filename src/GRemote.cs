@@ -105,6 +105,8 @@ namespace GRemote {
 				InvertColors = true;
 
 			InitializeComponent();
+			// Borderless before LoadApplets measures the form for the skin, as on the phone.
+			FormBorderStyle			= System.Windows.Forms.FormBorderStyle.None;
 			// LoadApplets runs before GComm and the tilt timers are created, and its error path
 			// calls Exit2Welcome. That is why Exit2Welcome checks them for null.
 			if(!LoadApplets())
@@ -124,7 +126,6 @@ namespace GRemote {
 			GRaceTimer.Tick += new System.EventHandler(onGRaceTimer); 
 
 			// Init this Form
-			FormBorderStyle			= System.Windows.Forms.FormBorderStyle.None;
 			WindowState			= FormWindowState.Maximized;
 			ControlBox			= false;
 			MinimizeBox			= false;		// Prevent move to tray for exit
@@ -175,7 +176,7 @@ namespace GRemote {
 				// Create parent for exit
 				ParentForm			= new Welcome();
 				ParentForm.gremote		= this;
-				CommInit(Address, Hostname, isIP == 1 ? tGCommTransport.GCOMM_IP : tGCommTransport.GCOMM_BT);
+				CommInit(Address, Hostname, isIP == 1 ? tGCommTransport.TCPIP : tGCommTransport.Bluetooth);
 			}
 		}
 
@@ -423,18 +424,18 @@ namespace GRemote {
 			double ratio, cur_ratio;
 			System.Reflection.Assembly ExecutingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 
-			if(!Directory.Exists(Path.GetDirectoryName(ExecutingAssembly.GetName().CodeBase) + "\\skins\\"))
+			if(!Directory.Exists(Path.GetDirectoryName(ExecutingAssembly.Location) + "/skins/"))
 				return "";
 
 			// Get all skin dirs
-			string[] skins = Directory.GetDirectories(Path.GetDirectoryName(ExecutingAssembly.GetName().CodeBase) + "\\skins\\");
+			string[] skins = Directory.GetDirectories(Path.GetDirectoryName(ExecutingAssembly.Location) + "/skins/");
 
 			ratio = this.Height;
 			ratio /= this.Width;
 
 			foreach(string skin in skins) {
-				pngfile = skin + "\\0.png";
-				maskfile = skin + "\\0-mask.png";
+				pngfile = skin + "/0.png";
+				maskfile = skin + "/0-mask.png";
 
 				if(!File.Exists(pngfile) || !File.Exists(maskfile))
 					continue;
@@ -446,7 +447,7 @@ namespace GRemote {
 				// 240x320 matches a 480x640 screen because both give 1.333.
 				if((pngbmpinfo.Width == this.Width && pngbmpinfo.Height == this.Height) ||
 					(pngbmpinfo.Width == this.Height && pngbmpinfo.Height == this.Width)) {
-					result = skin + "\\";
+					result = skin + "/";
 					break;
 				}
 
@@ -458,7 +459,7 @@ namespace GRemote {
 			}
 
 			if(result.Length <= 0 && candidate.Length > 0)
-				result = candidate + "\\";
+				result = candidate + "/";
 
 			// Only the directory name is returned, or an empty string when nothing matched.
 			if(Directory.Exists(result)) {
@@ -485,11 +486,11 @@ namespace GRemote {
 
 			// Check and load skin dir
 			string skinName = SwitchKey.GetValue("Skin", "").ToString();
-			skin_path = Path.GetDirectoryName(ExecutingAssembly.GetName().CodeBase) + "\\skins\\";
+			skin_path = Path.GetDirectoryName(ExecutingAssembly.Location) + "/skins/";
 
 			if(skinName.Length <= 0)
 				skinName = GetBestSkin();
-			skin_path = Path.GetDirectoryName(ExecutingAssembly.GetName().CodeBase) + "\\skins\\" + skinName + "\\";
+			skin_path = Path.GetDirectoryName(ExecutingAssembly.Location) + "/skins/" + skinName + "/";
 
 			if(!Directory.Exists(skin_path)) {
 				ExitError("Can't open skin directory!!!", "Error");

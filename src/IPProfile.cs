@@ -60,25 +60,25 @@ namespace GRemote
 			edMac.Text = HintMac;
 
 			//Загрузка графики
-			btAdd.BackgroundImage = GRemote.Properties.Resources.menuButton;
-			btCancel.BackgroundImage = GRemote.Properties.Resources.menuButton;
-			btKbd.BackgroundImage = GRemote.Properties.Resources.menuKbd;
-			btSearch.BackgroundImage = GRemote.Properties.Resources.FindButtton;
-			Title.BackgroundImage = GRemote.Properties.Resources.Title;
-			BTIcon = AlphaImage.FromByteArray(GRemote.Properties.Resources.bt_icon);
-			IPIcon = AlphaImage.FromByteArray(GRemote.Properties.Resources.ip_icon);
+			btAdd.BackgroundImage = global::GRemote.Properties.Resources.menuButton;
+			btCancel.BackgroundImage = global::GRemote.Properties.Resources.menuButton;
+			btKbd.BackgroundImage = global::GRemote.Properties.Resources.menuKbd;
+			btSearch.BackgroundImage = global::GRemote.Properties.Resources.FindButtton;
+			Title.BackgroundImage = global::GRemote.Properties.Resources.Title;
+			BTIcon = AlphaImage.FromByteArray(global::GRemote.Properties.Resources.bt_icon);
+			IPIcon = AlphaImage.FromByteArray(global::GRemote.Properties.Resources.ip_icon);
 
 			//dpi loader
 			if (this.CurrentAutoScaleDimensions.Height == 192)
 			{
 				ItemHeight = 80;
-				Background = AlphaImage.FromByteArray(GRemote.Properties.Resources.profileBackground);
-				BackgroundSelected = AlphaImage.FromByteArray(GRemote.Properties.Resources.profileBackground_selected);
+				Background = AlphaImage.FromByteArray(global::GRemote.Properties.Resources.profileBackground);
+				BackgroundSelected = AlphaImage.FromByteArray(global::GRemote.Properties.Resources.profileBackground_selected);
 			}
 			else
 			{
-				Background = AlphaImage.FromByteArray(GRemote.Properties.Resources.profileBackground_small);
-				BackgroundSelected = AlphaImage.FromByteArray(GRemote.Properties.Resources.profileBackground_small_selected);
+				Background = AlphaImage.FromByteArray(global::GRemote.Properties.Resources.profileBackground_small);
+				BackgroundSelected = AlphaImage.FromByteArray(global::GRemote.Properties.Resources.profileBackground_small_selected);
 				btSearch.SpaceBottom = 15;
 				if (this.CurrentAutoScaleDimensions.Height == 128)
 					ItemHeight = 50;
@@ -348,7 +348,7 @@ namespace GRemote
 		
 		private void menuKey_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			((TouchPictureButton)sender).BackgroundImage = GRemote.Properties.Resources.menuButton_pressed;
+			((TouchPictureButton)sender).BackgroundImage = global::GRemote.Properties.Resources.menuButton_pressed;
 			((TouchPictureButton)sender).Refresh();
 		}
 		/// <summary>
@@ -356,7 +356,7 @@ namespace GRemote
 		/// </summary>
 		private void menuKey_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			((TouchPictureButton)sender).BackgroundImage = GRemote.Properties.Resources.menuButton;
+			((TouchPictureButton)sender).BackgroundImage = global::GRemote.Properties.Resources.menuButton;
 			((TouchPictureButton)sender).Refresh();
 
 			if (sender==btAdd)
@@ -609,7 +609,7 @@ namespace GRemote
 			// TitleBar
 			// 
 			this.TitleBar.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-			this.TitleBar.BackgroundImage = GRemote.Properties.Resources.empty;
+			this.TitleBar.BackgroundImage = global::GRemote.Properties.Resources.empty;
 			this.TitleBar.Font = new System.Drawing.Font("Tahoma", 13F, System.Drawing.FontStyle.Regular);
 			this.TitleBar.ForeColor = System.Drawing.Color.Silver;
 			this.TitleBar.HorizontalAlignment = System.Drawing.StringAlignment.Near;
@@ -630,7 +630,7 @@ namespace GRemote
 			// buttonBar1
 			// 
 			this.buttonBar1.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-			this.buttonBar1.BackgroundImage = GRemote.Properties.Resources.empty;
+			this.buttonBar1.BackgroundImage = global::GRemote.Properties.Resources.empty;
 			this.buttonBar1.ButtonsVisible = true;
 			this.buttonBar1.HorizontalAlignment = TouchButtonBar.HorizontalButtonAlignment.Right;
 			this.buttonBar1.Location = new System.Drawing.Point(0, 560);
@@ -798,6 +798,7 @@ namespace GRemote
 			this.Controls.Add(this.edMac);
 			this.Controls.Add(this.findBg);
 			this.Location = new System.Drawing.Point(0, 0);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			this.Name = "IPProfile";
 			this.Text = "Add profile...";
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;

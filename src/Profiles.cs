@@ -178,7 +178,7 @@ namespace GRemote
             Assembly ass = Assembly.GetExecutingAssembly();
             // Skins are read from the skins folder next to the executable, and each subfolder is
             // one skin.
-            SkinPath = Path.GetDirectoryName(ass.GetName().CodeBase) + @"\skins\";
+            SkinPath = Path.GetDirectoryName(ass.Location) + "/skins/";
             TabSkins.Clear();
 
             if (Directory.Exists(SkinPath))
@@ -195,7 +195,7 @@ namespace GRemote
                         skin.iSdefault = true;
                     else skin.iSdefault = false;
 
-                    filename = SkinPath + skin.Name + @"\0.png";
+                    filename = SkinPath + skin.Name + "/0.png";
                     if (File.Exists(filename))
                     {
                         Bitmap bitmap = new Bitmap(filename);
@@ -325,23 +325,23 @@ namespace GRemote
         private string GetSkinName()
         {
             Assembly ass = Assembly.GetExecutingAssembly();
-            if (!Directory.Exists(Path.GetDirectoryName(ass.GetName().CodeBase) + @"\skins\")) return "";
+            if (!Directory.Exists(Path.GetDirectoryName(ass.Location) + "/skins/")) return "";
 
             string picfile, maskfile;
             string matched_veryfast = "";
             string matched = "";
             double scr_ratio, img_ratio;
             string[] HasFiles;
-            HasFiles = Directory.GetDirectories(Path.GetDirectoryName(ass.GetName().CodeBase)
-                + @"\skins\");
+            HasFiles = Directory.GetDirectories(Path.GetDirectoryName(ass.Location)
+                + "/skins/");
 
             scr_ratio = (double)(this.Height);
             scr_ratio /= this.Width;
 
             foreach (string f in HasFiles)
             {
-                picfile = f + @"\0.png";
-                maskfile = f + @"\0-mask.png";
+                picfile = f + "/0.png";
+                maskfile = f + "/0-mask.png";
 
                 if (File.Exists(picfile) && File.Exists(maskfile))
                 {
@@ -351,7 +351,7 @@ namespace GRemote
                     if ((bitmap.Width == this.Width && bitmap.Height == this.Height) ||
                         (bitmap.Width == this.Height && bitmap.Height == this.Width))
                     {
-                        matched = f + @"\";
+                        matched = f + "/";
                         break; //the first with exact match
                     }
 
@@ -368,7 +368,7 @@ namespace GRemote
             }
 
             if (matched.Length <= 0 && matched_veryfast.Length > 0)
-                matched = matched_veryfast + @"\";
+                matched = matched_veryfast + "/";
 
             String skinname;
             if (Directory.Exists(matched))
@@ -851,7 +851,7 @@ namespace GRemote
             // below.
             PreviewSkin_Resize();
 
-            pbPreview.Image = new Bitmap(SkinPath + skin.Name + @"\0.png");
+            pbPreview.Image = new Bitmap(SkinPath + skin.Name + "/0.png");
 
             ProfilesList.PrepareAnimation();
 
@@ -1193,6 +1193,7 @@ namespace GRemote
             this.Controls.Add(this.TouchTitleBar1);
             this.Controls.Add(this.ProfilesList);
             this.Location = new System.Drawing.Point(0, 0);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "Profiles";
             this.Text = "Settings";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;

@@ -112,7 +112,7 @@ namespace GRemote {
         private void drawText(Graphics g, Rectangle rect, int textLeftPos, string text, Font font, Color fontcolor) {
             // Large enough that the measured size is not limited by the row width.
             Rectangle MesRect = new Rectangle(0, 0, 10024, 300);
-            SizeF textSize = g.MeasureString(text, font, MesRect);
+            SizeF textSize = g.MeasureString(text, font, MesRect.Size);
             SolidBrush textBrush = new SolidBrush(fontcolor);
 
             // The title's bottom sits 2 px below the middle. Height 50 and text height 16 give top
@@ -125,7 +125,7 @@ namespace GRemote {
 
         private void drawSubText(Graphics g, Rectangle rect, int textLeftPos, string text, Font font, Color fontcolor) {
             Rectangle MesRect = new Rectangle(0, 0, 10024, 300);
-            SizeF textSize = g.MeasureString(text, font, MesRect);
+            SizeF textSize = g.MeasureString(text, font, MesRect.Size);
             SolidBrush textBrush = new SolidBrush(fontcolor);
 
             // Starts where the title ends, 2 px below the middle.

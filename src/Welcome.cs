@@ -301,6 +301,7 @@ namespace GRemote
 			this.Controls.Add(this.buttonBar1);
 			this.Controls.Add(this.Tlo);
 			this.Location = new System.Drawing.Point(0, 0);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			this.Name = "Welcome";
 			this.Text = "GRemote Pro";
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;

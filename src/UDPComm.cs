@@ -6,14 +6,42 @@ using System.Net.Sockets;
 
 namespace GRemote
 {
-    public class UDPReciver
+    public class UDPComm
     {
         private Socket Socket;
+        private EndPoint RemoteEP;
         private EndPoint LocalEP;
         private Thread ReciveThread;
         public IPAddress AddressIP;
         public string ServerName;
         public event ReceivedHandler OnDataReceived;
+
+        /// <summary>
+        /// Listens on any address, UDP port 5656.
+        /// </summary>
+        public UDPComm(string serverName)
+        {
+            ServerName = serverName;
+            AddressIP = IPAddress.Any;
+        }
+
+        public void SetEP(IPEndPoint ep)
+        {
+            RemoteEP = ep;
+        }
+
+        /// <summary>
+        /// Sends from the listening socket to the endpoint given by SetEP; nothing goes out before.
+        /// </summary>
+        public void Send(byte[] buff, int len)
+        {
+            try
+            {
+                if (RemoteEP != null)
+                    Socket.SendTo(buff, len, SocketFlags.None, RemoteEP);
+            }
+            catch { }
+        }
 
         private void ReciveIdle()
         {

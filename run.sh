@@ -1,6 +1,6 @@
 #!/bin/sh
 # ./run.sh test            build everything, then run the tests (own network namespace and HOME)
-# ./run.sh start           start GRemote (under Xvfb at the phone's 480x640 screen without a display)
+# ./run.sh start           start GRemote (under Xvfb at the phone's 240x320 screen without a display)
 # ./run.sh server [opts]   start the stand-in PC server (see the README)
 set -e
 cd "$(dirname "$0")"
@@ -9,14 +9,14 @@ case "$1" in
 test)
 	build
 	export HOME="$(mktemp -d)"
-	unshare -n sh -c 'ip link set lo up && xvfb-run -a -s "-screen 0 480x640x24" sh -c "evilwm -bw 0 & dotnet test tests/GRemote.Tests.csproj --no-build -nologo"'
+	unshare -n sh -c 'ip link set lo up && xvfb-run -a -s "-screen 0 240x320x24" sh -c "evilwm -bw 0 & dotnet test tests/GRemote.Tests.csproj --no-build -nologo"'
 	;;
 start)
 	build >/dev/null
 	if [ -n "$DISPLAY" ]; then
 		exec mono src/bin/Debug/net48/GRemote.exe
 	fi
-	exec xvfb-run -a -s "-screen 0 480x640x24" sh -c 'evilwm -bw 0 & exec mono src/bin/Debug/net48/GRemote.exe'
+	exec xvfb-run -a -s "-screen 0 240x320x24" sh -c 'evilwm -bw 0 & exec mono src/bin/Debug/net48/GRemote.exe'
 	;;
 server)
 	shift

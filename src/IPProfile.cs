@@ -102,6 +102,8 @@ namespace GRemote
 			}
 
 			ProfilesList.Focus();
+			// Mono scales the form before its controls, so they are laid out again at the scaled size.
+			IPProfile_Resize(this, EventArgs.Empty);
 
 		}
 

@@ -73,6 +73,8 @@ namespace GRemote
             Title.BackgroundImage = Properties.Resources.Title;
 
             TabProfiles.Clear();
+            // Mono scales the form before its controls, so they are laid out again at the scaled size.
+            Profiles_Resize(this, EventArgs.Empty);
         }
 
         /// <summary>

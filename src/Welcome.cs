@@ -47,6 +47,8 @@ namespace GRemote
 			InitializeComponent();
 			this.btExit.BackgroundImage = Properties.Resources.menuButton;
 			this.btSettings.BackgroundImage = Properties.Resources.menuButton;
+			// Mono scales the form before its controls, so they are laid out again at the scaled size.
+			Welcome_Resize(this, EventArgs.Empty);
 		}
 
 		/// <summary>

@@ -1553,7 +1553,7 @@ namespace GRemote {
 
 			// Refresh main form
 			if((ConnTimeoutCounter % 20) == 0) {
-				string text = String.Format("Connecting ({0:0})... (tap to calcel)", df_Timeout - ConnTimeoutCounter / 20);
+				string text = String.Format("Connecting ({0:0})... (tap to cancel)", df_Timeout - ConnTimeoutCounter / 20);
 				btPleaseWait.Text = text;
 				btPleaseWait.Update();
 			}

@@ -33,8 +33,11 @@ namespace GRemote
                     // isIP must be stored as a DWORD; a missing value counts as 1.
                     int isip = (int)rk.GetValue("isIP" + def, 1);
                     launchedProfile = true;
+                    GRemote remote = new GRemote(ip, name, pw, isip, true);
+                    // The password form stores a corrected password under this profile's index.
+                    remote.ProfileIdx = Int32.Parse(def);
                     // Blocks until the form closes, so the radio restore below runs afterwards.
-                    Application.Run(new GRemote(ip, name, pw, isip, true));
+                    Application.Run(remote);
                 }
             }
 

@@ -4,7 +4,7 @@ namespace GRemote
 {
 	/// <summary>
 	/// Tick counter. Start(interval, limit) counts ticks from 0 every interval ms; OnTick runs at
-	/// each tick, and OnTimeout once CoutFromStart reaches the limit, which also stops it. Events
+	/// each tick, and OnTimeout at each tick once CoutFromStart has reached the limit. Events
 	/// run on the thread that called Start when it has a message loop (a form's thread), else on
 	/// the timer's own thread.
 	/// </summary>
@@ -64,11 +64,7 @@ namespace GRemote
 				OnTick();
 
 			lock (this)
-			{
 				timeout = thisRun == run && CoutFromStart >= limit;
-				if (timeout)
-					Stop();
-			}
 
 			if (timeout && OnTimeout != null)
 				OnTimeout();

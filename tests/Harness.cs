@@ -218,6 +218,8 @@ namespace GRemote.Tests
 					Socket s = listener.AcceptSocket();
 					client = s;
 					Connections++;
+					// The phone's screen comes up before a PC across a network answers.
+					Thread.Sleep(500);
 					challenge[0] = (byte)FType.AuthReq;
 					byte[] random = new byte[32];
 					new Random().NextBytes(random);

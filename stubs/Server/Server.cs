@@ -220,6 +220,8 @@ namespace GRemote
 
 			public void Start()
 			{
+				// The phone's screen comes up before a PC across a network answers.
+				Thread.Sleep(500);
 				lock (Sessions)
 					Sessions.Add(this);
 				challenge[0] = (byte)FType.AuthReq;

@@ -1187,7 +1187,7 @@ namespace GRemote {
 			SendGVector(FType.GMouseBase);
 
 			// Mouse map init
-			if(pixel == Color.White)
+			if(pixel.ToArgb() == Color.White.ToArgb())
 				return;
 
 			// An area is matched by panel index in byte 0 plus the R, G, B values in bytes 1..3,

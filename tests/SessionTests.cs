@@ -53,6 +53,7 @@ namespace GRemote.Tests
 					Assert.Empty(Messages);
 
 					pc.AnswerKeepAlive = false;
+					Pump(1500);
 					g.CommTimer.CoutFromStart = 290;
 					Assert.True(Until(() => Messages.Count > 0));
 					Assert.Equal("Lost connection to server!!!", Messages[0]);

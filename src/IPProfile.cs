@@ -58,6 +58,8 @@ namespace GRemote
 			edName.Text = HintName;
 			edIP.Text = HintAddress;
 			edMac.Text = HintMac;
+			// Add starts disabled, as for any hint text.
+			edName_TextChanged(this, EventArgs.Empty);
 
 			//Загрузка графики
 			btAdd.BackgroundImage = global::GRemote.Properties.Resources.menuButton;

@@ -190,7 +190,7 @@ namespace GRemote {
                         x = x + RecBuff[x + 2] + 3;
                     }
                     else
-                        return; // Not all recived, wait
+                        break; // Not all recived, wait for it until the timeout
                 }
                 else
                     x++;

@@ -46,10 +46,6 @@ namespace GRemote
         private void ReciveIdle()
         {
             byte[] buffer = new byte[1024];
-            LocalEP = new IPEndPoint(AddressIP, 5656);
-
-            Socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            Socket.Bind(LocalEP);
 
             while (true)
             {
@@ -66,6 +62,12 @@ namespace GRemote
         {
             if (ReciveThread == null)
             {
+                // Bound before this returns, so a reply to what the caller sends next is not missed.
+                LocalEP = new IPEndPoint(AddressIP, 5656);
+
+                Socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                Socket.Bind(LocalEP);
+
                 ReciveThread = new Thread(new ThreadStart(ReciveIdle));
                 ReciveThread.Name = "UDPReciveThread";
                 // Background, so the listener never keeps the process alive.

@@ -149,24 +149,34 @@ namespace GRemote.Tests
 		{
 			Run(delegate
 			{
-				Profiles(new object[] { "A", "10.0.0.1", "", "", 1 }, new object[] { "B", "10.0.0.2", "", "", 1 }, new object[] { "C", "10.0.0.3", "", "", 1 });
+				object[][] computers = new object[8][];
+				for (int i = 0; i < 8; i++)
+					computers[i] = new object[] { "PC" + i, "10.0.0." + i, "", "", 1 };
+				Profiles(computers);
 				Welcome welcome;
 				Profiles p = OpenSettings(out welcome);
 				TapRow(p, 1);
-				Assert.Equal(3, List(p).Items.Count);
+				Assert.Equal(8, List(p).Items.Count);
 				TapRow(p, 0);
 				TapRow(p, 2);
 				TapRow(p, 2);
 				TapRow(p, 1);
+
+				// The list is longer than the screen: a drag brings its last row into view.
+				Mouse(List(p), "Down", 20, 200);
+				Mouse(List(p), "Move", 20, -200);
+				Mouse(List(p), "Up", 20, -200);
+				Tap(List(p), 20, List(p).Height - 10);
 				AlphaImage check = Get<AlphaImage>(p, "CheckboxIcon"), uncheck = Get<AlphaImage>(p, "CheckboxUnIcon");
 				Assert.Same(check, RightIcon(p, 0));
 				Assert.Same(check, RightIcon(p, 1));
 				Assert.Same(uncheck, RightIcon(p, 2));
+				Assert.Same(check, RightIcon(p, 7));
 
 				SessionTests.Press(Get<Control>(p, "btRight"));
 				ArrayList left = Get<ArrayList>(p, "TabProfiles");
-				Assert.Single(left);
-				Assert.Equal("C", ((sProfile)left[0]).Name);
+				Assert.Equal(5, left.Count);
+				Assert.Equal("PC2", ((sProfile)left[0]).Name);
 				Assert.True(((sProfile)left[0]).iSdefault);
 				Assert.Equal(5, List(p).Items.Count);
 			});

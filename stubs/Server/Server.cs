@@ -23,6 +23,7 @@ namespace GRemote
 		static bool Auto;
 		static List<Session> Sessions = new List<Session>();
 		static UdpClient Udp;
+		const int WOLPort = 9;
 
 		static void Main(string[] args)
 		{
@@ -72,8 +73,6 @@ namespace GRemote
 						s.Send(frame);
 			}
 		}
-
-		const int WOLPort = 9;
 
 		static void StartThread(ThreadStart start)
 		{

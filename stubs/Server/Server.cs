@@ -72,6 +72,8 @@ namespace GRemote
 					foreach (Session s in Sessions)
 						s.Send(frame);
 			}
+			// With standard input closed it goes on serving.
+			Thread.Sleep(Timeout.Infinite);
 		}
 
 		static void StartThread(ThreadStart start)

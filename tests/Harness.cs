@@ -193,7 +193,6 @@ namespace GRemote.Tests
 	{
 		public string Password;
 		public bool AnswerKeepAlive = true;
-		public int Connections;
 		List<byte[]> frames = new List<byte[]>();
 		TcpListener listener;
 		Socket client;
@@ -217,7 +216,6 @@ namespace GRemote.Tests
 				{
 					Socket s = listener.AcceptSocket();
 					client = s;
-					Connections++;
 					// The phone's screen comes up before a PC across a network answers.
 					Thread.Sleep(500);
 					challenge[0] = (byte)FType.AuthReq;

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using WindowsMobile;
@@ -27,6 +28,16 @@ namespace GRemote
 		/// </summary>
 		public static void ShowNiceMessage(string text, string caption, bool bigScreen)
 		{
+			// On the phone a form is deactivated as it hides. Under X the window manager activates
+			// the form below a moment later and Mono hears of it by an event; had the box disabled
+			// the forms by then, the hidden one would ignore its deactivation and raise no Activated
+			// at its next Show. So the box waits, a second at most, until a shown form is active.
+			for (int i = 0; i < 100 && (Form.ActiveForm == null || !Form.ActiveForm.Visible); i++)
+			{
+				Thread.Sleep(10);
+				Application.DoEvents();
+			}
+			Application.DoEvents();
 			MessageBox.Show(text, caption);
 		}
 

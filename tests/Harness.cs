@@ -16,8 +16,8 @@ namespace GRemote.Tests
 {
 	/// <summary>
 	/// Runs each test body on one UI thread that lives for the whole run, pumps its messages
-	/// while waiting, closes the message boxes the program shows (keeping their texts) and
-	/// closes every form afterwards.
+	/// while waiting, closes the message boxes the program shows with their button (keeping their
+	/// texts) and closes every form afterwards.
 	/// </summary>
 	static class Ui
 	{
@@ -69,7 +69,7 @@ namespace GRemote.Tests
 				{
 					FieldInfo text = f.GetType().GetFields(All).First(x => x.FieldType == typeof(string) && x.Name.Contains("text"));
 					Messages.Add((string)text.GetValue(f));
-					f.Close();
+					f.Controls.OfType<Button>().First().PerformClick();
 				}
 		}
 
@@ -216,13 +216,6 @@ namespace GRemote.Tests
 				{
 					Socket s = listener.AcceptSocket();
 					client = s;
-					// The phone's screen comes up before a PC across a network answers.
-					Thread.Sleep(500);
-					challenge[0] = (byte)FType.AuthReq;
-					byte[] random = new byte[32];
-					new Random().NextBytes(random);
-					random.CopyTo(challenge, 1);
-					Send(challenge);
 					Thread t = new Thread(() => Read(s));
 					t.IsBackground = true;
 					t.Start();
@@ -233,6 +226,15 @@ namespace GRemote.Tests
 
 		void Read(Socket s)
 		{
+			// The phone's screen comes up before a PC across a network answers.
+			Thread.Sleep(500);
+			if (s != client)
+				return;
+			challenge[0] = (byte)FType.AuthReq;
+			byte[] random = new byte[32];
+			new Random().NextBytes(random);
+			random.CopyTo(challenge, 1);
+			Send(challenge);
 			List<byte> pending = new List<byte>();
 			byte[] buffer = new byte[1024];
 			try

@@ -12,11 +12,12 @@ namespace GRemote.Tests
 	public class SessionTests
 	{
 		/// <summary>
-		/// Connects the selected profile from Welcome as a user does and waits for the init frame
-		/// that follows AuthAck.
+		/// Connects the selected profile from Welcome as a user does, once Welcome is in front, and
+		/// waits for the init frame that follows AuthAck.
 		/// </summary>
 		internal static GRemote Connect(FakePc pc, Welcome welcome)
 		{
+			Assert.True(Until(() => Get<bool>(welcome, "is_active") && Form.ActiveForm == welcome));
 			Call(welcome, "goButton_Click", welcome, EventArgs.Empty);
 			GRemote g = Get<GRemote>(welcome, "gremote");
 			Assert.Equal(new byte[] { (byte)FType.ConnectReq, 1, 5, 5, 112 }, pc.Wait(FType.ConnectReq));
@@ -104,6 +105,7 @@ namespace GRemote.Tests
 					Call(Get<Control>(g, "btCancel"), "OnClick", EventArgs.Empty);
 					Assert.True(welcome.Visible);
 					Assert.False(g.Visible);
+					Assert.True(Until(() => Get<bool>(welcome, "is_active") && Form.ActiveForm == welcome));
 
 					pc.Clear();
 					Call(welcome, "goButton_Click", welcome, EventArgs.Empty);
@@ -182,15 +184,21 @@ namespace GRemote.Tests
 					Assert.Equal("This is a DEMO version", Messages[0]);
 					Assert.True(welcome.Visible);
 
+					// Connect again at once: the session keeps alive and sends touches again.
+					Assert.Same(g, Connect(pc, welcome));
+					Assert.NotNull(pc.Wait((FType)5, 3000));
+					Mouse(Get<PictureBox>(g, "bg"), "Down", 50, 50);
+					Assert.NotNull(pc.Wait(FType.AnyMouseDown));
+					pc.Send((byte)FType.Exit2Welcome);
+					Assert.True(Until(() => !g.Visible));
+					Assert.True(welcome.Visible);
+					Assert.Single(Messages);
+
 					// Settings makes the next connect reload the applets.
 					Call(welcome, "menuKey_MouseDown", Get<Control>(welcome, "btSettings"), null);
 					Call(welcome, "menuKey_MouseUp", Get<Control>(welcome, "btSettings"), null);
 					Call(welcome.profiles, "OptionsLeft_Click");
 					Assert.Same(g, Connect(pc, welcome));
-					pc.Send((byte)FType.Exit2Welcome);
-					Assert.True(Until(() => !g.Visible));
-					Assert.True(welcome.Visible);
-					Assert.Single(Messages);
 				}
 			});
 		}

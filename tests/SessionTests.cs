@@ -17,13 +17,21 @@ namespace GRemote.Tests
 		/// </summary>
 		internal static GRemote Connect(FakePc pc, Welcome welcome)
 		{
-			Assert.True(Until(() => Get<bool>(welcome, "is_active") && Form.ActiveForm == welcome));
+			WaitInFront(welcome);
 			Call(welcome, "goButton_Click", welcome, EventArgs.Empty);
 			GRemote g = Get<GRemote>(welcome, "gremote");
 			Assert.Equal(new byte[] { (byte)FType.ConnectReq, 1, 5, 5, 112 }, pc.Wait(FType.ConnectReq));
 			Assert.True(Until(() => Get<bool>(g, "isActive")));
 			pc.Clear();
 			return g;
+		}
+
+		/// <summary>
+		/// Waits, as a user would before tapping, until Welcome is active for Mono and the X server.
+		/// </summary>
+		static void WaitInFront(Welcome welcome)
+		{
+			Assert.True(Until(() => Get<bool>(welcome, "is_active") && Form.ActiveForm == welcome));
 		}
 
 		internal static GRemote Connect(FakePc pc)
@@ -105,7 +113,7 @@ namespace GRemote.Tests
 					Call(Get<Control>(g, "btCancel"), "OnClick", EventArgs.Empty);
 					Assert.True(welcome.Visible);
 					Assert.False(g.Visible);
-					Assert.True(Until(() => Get<bool>(welcome, "is_active") && Form.ActiveForm == welcome));
+					WaitInFront(welcome);
 
 					pc.Clear();
 					Call(welcome, "goButton_Click", welcome, EventArgs.Empty);

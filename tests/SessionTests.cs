@@ -56,9 +56,9 @@ namespace GRemote.Tests
 					GRemote g = Connect(pc);
 					Assert.NotNull(pc.Wait((FType)5, 3000));
 
-					// Answered keep-alives restart the count.
-					g.CommTimer.CoutFromStart = 290;
-					Pump(2000);
+					// Answered keep-alives restart the count, well before the limit is reached.
+					g.CommTimer.CoutFromStart = 200;
+					Assert.True(Until(() => g.CommTimer.CoutFromStart < 200));
 					Assert.Empty(Messages);
 
 					pc.AnswerKeepAlive = false;

@@ -96,6 +96,7 @@ namespace GRemote
            
             
             g.DrawString(text, font, brush, drawingboundingrect);
+            brush.Dispose();
         }
     }
 }

@@ -448,11 +448,13 @@ namespace GRemote {
 				if((pngbmpinfo.Width == this.Width && pngbmpinfo.Height == this.Height) ||
 					(pngbmpinfo.Width == this.Height && pngbmpinfo.Height == this.Width)) {
 					result = skin + "/";
+					pngbmpinfo.Dispose();
 					break;
 				}
 
 				cur_ratio = pngbmpinfo.Height;
 				cur_ratio /= pngbmpinfo.Width;
+				pngbmpinfo.Dispose();
 
 				if(cur_ratio == ratio)
 					candidate = skin;
@@ -486,6 +488,7 @@ namespace GRemote {
 
 			// Check and load skin dir
 			string skinName = SwitchKey.GetValue("Skin", "").ToString();
+			SwitchKey.Close();
 			skin_path = Path.GetDirectoryName(ExecutingAssembly.Location) + "/skins/";
 
 			if(skinName.Length <= 0)
@@ -559,7 +562,9 @@ namespace GRemote {
 
 					ImgDiv = this.Width;
 					ImgDiv /= pngbmpinfo.Width;
+					pngbmpinfo.Dispose();
 				}
+				maskbmp.Dispose();
 			}
 
 			// Save max counter
@@ -677,9 +682,12 @@ namespace GRemote {
 				// Continuing will result into exception
 			}
 
+			Image oldBg = bg.Image;
 			try {
 				bg.Image = new Bitmap(Applets[ActivePanel].ImgPath);
 			} catch {}
+			if(oldBg != null && oldBg != bg.Image)
+				oldBg.Dispose();
 
 			// update EXLIST
 			if(Applets[ActivePanel].Type == tExListType.ExListTypeWinamp) {
@@ -700,7 +708,10 @@ namespace GRemote {
 				// minus twice the bar, so a 640 px screen with a 78 px bar leaves 484 px.
 				ExListTitle.Height = (int)((float)topimg.Height * ImgDiv);
 				ExListTitle.Width = (int)((float)topimg.Width * ImgDiv);
+				Image oldTitle = ExListTitle.BackgroundImage;
 				ExListTitle.BackgroundImage = ResizeBmp(topimg, ExListTitle.Width, ExListTitle.Height);
+				oldTitle.Dispose();
+				topimg.Dispose();
 
 				// Load winamp
 				ExList.Top = ExListTitle.Height;
@@ -723,7 +734,10 @@ namespace GRemote {
 				Bitmap topimg = new Bitmap(Applets[ActivePanel].TopImg);
 				ExListTitle.Height = (int)((float)topimg.Height * ImgDiv);
 				ExListTitle.Width = (int)((float)topimg.Width * ImgDiv);
+				Image oldTitle = ExListTitle.BackgroundImage;
 				ExListTitle.BackgroundImage = ResizeBmp(topimg, ExListTitle.Width, ExListTitle.Height);
+				oldTitle.Dispose();
+				topimg.Dispose();
 
 				// Load explorer
 				ExList.Top = ExListTitle.Height;
@@ -1448,7 +1462,10 @@ namespace GRemote {
 			// Set applet
 			if(TimerState == tTimerState.RotateReq) {
 				TimerState = tTimerState.Idle;
+				Image oldBg = bg.Image;
 				bg.Image = new Bitmap(Applets[ActivePanel].ImgPath);
+				if(oldBg != null)
+					oldBg.Dispose();
 				Util.SHFullScreen(this.Handle, Util.SHFS.HIDESIPBUTTON | Util.SHFS.HIDESTARTICON);
 				Util.HideTaskbar();
 				this.Invalidate();

@@ -197,6 +197,12 @@ namespace GRemote
 					catch 
 					{
 					}
+					finally
+					{
+						// A closed client cannot connect again, so the next device gets a new one.
+						bluetoothClient.Close();
+						bluetoothClient = new InTheHand.Net.Sockets.BluetoothClient();
+					}
 
 				}
 			}
@@ -222,6 +228,8 @@ namespace GRemote
 				labInfo.Refresh();
 				InTheHand.Net.Bluetooth.BluetoothRadio.PrimaryRadio.Mode = prevBtMode;
 			}
+			if (bluetoothClient != null)
+				bluetoothClient.Close();
 			labInfo.Text = "";
 			labInfo.Visible = false;
 			Cursor.Current = Cursors.Default;

@@ -203,6 +203,7 @@ namespace GRemote
                         Bitmap bitmap = new Bitmap(filename);
                         skin.Width = bitmap.Width;
                         skin.Height = bitmap.Height;
+                        bitmap.Dispose();
                     }
                     else
                     {
@@ -217,6 +218,7 @@ namespace GRemote
             {
                 MessageBox.Show("Can't open skin directory!!!", "Error");
             }
+            key.Close();
 
             LoadProfileOptions(AnimationDirection.Fade);
         }
@@ -354,11 +356,13 @@ namespace GRemote
                         (bitmap.Width == this.Height && bitmap.Height == this.Width))
                     {
                         matched = f + "/";
+                        bitmap.Dispose();
                         break; //the first with exact match
                     }
 
                     img_ratio = (double)(bitmap.Height);
                     img_ratio /= bitmap.Width;
+                    bitmap.Dispose();
 
                     // Exact double comparison, so only sizes with precisely the same proportion
                     // match, and only in the same orientation.
@@ -574,6 +578,7 @@ namespace GRemote
             {
                 key.SetValue("AutoLoad", "0");
             }        
+            key.Close();
 
             // The parent's reference is cleared after disposal, so the next visit builds a new
             // Profiles form and reloads the registry.
@@ -692,8 +697,8 @@ namespace GRemote
             ProfilesList.Items.Add(Item);
         }
         /// <summary>
-        /// Remembers the default at entry so that Back can restore it. If no profile is default,
-        /// the value from an earlier visit is kept.
+        /// Remembers the default at entry so that Back can restore it, -1 when no profile is
+        /// default.
         /// </summary>
         private void LoadProfilesToSelectDefault()
         {
@@ -713,6 +718,7 @@ namespace GRemote
 
             ProfilesList.Items.Clear();
 
+            oldDefaultIdx = -1;
             for (int i = 0; i < TabProfiles.Count; i++)
             {
                 if (((sProfile)TabProfiles[i]).iSdefault)
@@ -770,8 +776,7 @@ namespace GRemote
         /// </summary>
         private void DefaultLeft_Click()
         {
-            if (oldDefaultIdx != -1)
-                SetDefaultProfile(oldDefaultIdx);
+            SetDefaultProfile(oldDefaultIdx);
 
             LoadProfileOptions(AnimationDirection.Right);
         }
@@ -853,7 +858,8 @@ namespace GRemote
             // below.
             PreviewSkin_Resize();
 
-            pbPreview.Image = new Bitmap(SkinPath + skin.Name + "/0.png");
+            // A skin listed without 0.png has no picture to preview.
+            pbPreview.Image = File.Exists(SkinPath + skin.Name + "/0.png") ? new Bitmap(SkinPath + skin.Name + "/0.png") : null;
 
             ProfilesList.PrepareAnimation();
 

@@ -51,6 +51,7 @@ namespace GRemote {
         public override void Dispose() {
             base.Dispose();
             TextFont.Dispose();
+            SubTextFont.Dispose();
         }
 
         public override void OnPaint(PaintEventArgs e) {
@@ -68,7 +69,7 @@ namespace GRemote {
                 Rectangle r = new Rectangle(0, 0, Width, Height);
                 BackgroundSelected.Draw(g, r);
 
-                drawText(g, rect, textLeftPos, Text, TextFont, Color.Black);
+                drawText(g, rect, textLeftPos, Text, TextFont, TextFontColorSelected);
                 drawSubText(g, rect, textLeftPos, SubText, SubTextFont, SubTextFontColorSelected);
 
             }
@@ -86,7 +87,7 @@ namespace GRemote {
                 // Height - 4. Others keep their size and are centred vertically. With Height 40, a
                 // 16 px icon is scaled to 36 and a 24 px icon is drawn at top 8.
                 if (RightIcon.Height * 2 < Height || RightIcon.Height > Height) {// Scale
-                    Rectangle r = new Rectangle(Width - Height - 4, 2, Height - 4, Height - 4);
+                    Rectangle r = new Rectangle(Width - Height + 2, 2, Height - 4, Height - 4);
                     RightIcon.Draw(g, r);
                 }
                 else { // Center
@@ -121,6 +122,7 @@ namespace GRemote {
             Rectangle textRect = new Rectangle(textLeftPos, rect.Y + textTopPos, rect.Width - textLeftPos, (int)textSize.Height);
 
             g.DrawString(text, font, textBrush, textRect);
+            textBrush.Dispose();
         }
 
         private void drawSubText(Graphics g, Rectangle rect, int textLeftPos, string text, Font font, Color fontcolor) {
@@ -133,6 +135,7 @@ namespace GRemote {
             Rectangle textRect = new Rectangle(textLeftPos, rect.Y + textTopPos, rect.Width - textLeftPos, (int)textSize.Height);
 
             g.DrawString(text, font, textBrush, textRect);
+            textBrush.Dispose();
         }
     }
 }

@@ -11,8 +11,8 @@ namespace GRemote
         /// </summary>
         public static int PORT = 9;
 
-        private static string mIP;
-        private static string mMAC;
+        private string mIP;
+        private string mMAC;
 
         /// <summary>
         /// Constructor
@@ -62,7 +62,9 @@ namespace GRemote
                     // Broadcast must be enabled or sends to broadcast addresses are refused.
                     s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                     s.SendTo(bytes, ep);
-                    parts[index - 1] = "255";
+                    s.Close();
+                    if (index > 0)
+                        parts[index - 1] = "255";
                 }
             }
             catch {}

@@ -393,14 +393,16 @@ namespace GRemote
 			}
 			try
 			{
-				// A "Default" value that isn't a number leaves the current index unchanged.
-				ProfilesIdx= Int32.Parse(RegKey.GetValue("Default", "-1").ToString());
+				// A "Default" value that isn't a number leaves the current index unchanged. With no
+				// Default stored the first profile is taken, as Settings makes it the default.
+				ProfilesIdx= Int32.Parse(RegKey.GetValue("Default", "0").ToString());
 			}
 			catch
 			{
 			}
 			if (t == 0)
 				ProfilesIdx = -1;
+			RegKey.Close();
 			UpdateSelectedProfile();
 		}
 
@@ -472,6 +474,7 @@ namespace GRemote
 
 					RegistryKey RegKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\GRemote");
 					TempProfile.Pass = RegKey.GetValue("Password" + t.ToString(), "").ToString();
+					RegKey.Close();
 					TabProfiles.RemoveAt(t);
 					TabProfiles.Insert(t, TempProfile);
 				}

@@ -179,9 +179,9 @@ namespace GRemote {
                         byte[] NewBuff = new byte[255];
                         Array.Copy(RecBuff, x + 3, NewBuff, 0, RecBuff[x + 2]);
 
-                        // A payload starting with 38 is the discovery reply. Its sender's IP with
-                        // port 5656 becomes the UDP endpoint, and it is not passed to OnRecive.
-                        if (RecBuff[x + 3] == 38) {
+                        // Over UDP a payload starting with 38 is the discovery reply. Its sender's IP
+                        // with port 5656 becomes the UDP endpoint, and it is not passed to OnRecive.
+                        if (RecBuff[x + 3] == 38 && UDPComm != null) {
                             string[] s = e.RemoteHost.ToString().Split(':');
                             UDPComm.SetEP(new IPEndPoint(IPAddress.Parse(s[0]), 5656));
                         }
@@ -212,8 +212,8 @@ namespace GRemote {
         }
 
         /// <summary>
-        /// Runs on its own thread, so received data is parsed on this thread. Read errors are
-        /// ignored and reading goes on until BTListening is cleared.
+        /// Runs on its own thread, so received data is parsed on this thread. Reading goes on until
+        /// BTListening is cleared or the connection is lost (a read error or the end of the stream).
         /// </summary>
         private void BTReciveIdle() {
             int RecvBytes = 0;
@@ -224,9 +224,11 @@ namespace GRemote {
                     RecvBytes = BTStream.Read(RecvData, 0, RecvData.Length);
                 }
                 catch {
-                    continue;
+                    break;
                 }
 
+                if (RecvBytes == 0)
+                    break;
                 if (RecvBytes > 0 && OnDataReceived != null)
                     OnDataReceived(null, new ReceivedEventArgs(null, RecvData, RecvBytes));
             }
@@ -245,7 +247,8 @@ namespace GRemote {
 
             switch (CommType) {
                 case tGCommTransport.Bluetooth:
-                    BTClient.Close();
+                    if (BTClient != null)
+                        BTClient.Close();
                     if (BTThread != null && BTListening) {
                         // Cleared before Abort so the read loop stops on its next pass.
                         BTListening = false;

@@ -18,13 +18,17 @@ namespace GRemote.Tests
 	public class ProtocolTests
 	{
 		/// <summary>
-		/// On a thread of its own, as the transports' receive threads call the parser.
+		/// On a thread of its own, as the transports' receive threads call the parser; what it
+		/// throws is thrown again here.
 		/// </summary>
 		static void OnThread(Action action)
 		{
-			Thread t = new Thread(() => action());
+			Exception error = null;
+			Thread t = new Thread(() => { try { action(); } catch (Exception e) { error = e; } });
 			t.Start();
 			t.Join();
+			if (error != null)
+				throw error;
 		}
 
 		static void Receive(tGComm comm, byte[] chunk)
@@ -44,10 +48,11 @@ namespace GRemote.Tests
 		[Fact]
 		public void ParserRebuildsFramesFromAnyChunks()
 		{
+			// Over TCP or Bluetooth a frame starting with 38 fixes no UDP endpoint.
 			List<byte[]> frames = Parse(new tGComm(),
-				new byte[] { 1, 2, 0x66, 0x55, 2, 14 },
+				new byte[] { 1, 2, 0x66, 0x55, 1, 38, 0x66, 0x55, 2, 14 },
 				new byte[] { 3, 0x66, 0x55, 1, 15, 0x66, 0x55, 1, 6 });
-			Assert.Equal(new[] { new byte[] { 14, 3 }, new byte[] { 15 }, new byte[] { 6 } }, frames);
+			Assert.Equal(new[] { new byte[] { 38 }, new byte[] { 14, 3 }, new byte[] { 15 }, new byte[] { 6 } }, frames);
 		}
 
 		[Fact]

@@ -160,7 +160,9 @@ namespace GRemote.Tests
 		{
 			Run(delegate
 			{
-				Assert.Equal(tGCommErrors.BT_ERROR, new tGComm().SetEP("00A0C6112233", "Desk", tGCommTransport.Bluetooth));
+				tGComm failed = new tGComm();
+				Assert.Equal(tGCommErrors.BT_ERROR, failed.SetEP("00A0C6112233", "Desk", tGCommTransport.Bluetooth));
+				failed.Resume();
 				Environment.SetEnvironmentVariable("GREMOTE_BT", "00A0C6112233=127.0.0.1:5657=Desk PC");
 				try
 				{
@@ -170,6 +172,10 @@ namespace GRemote.Tests
 						GRemote g = Connect(pc, ShowWelcome());
 						pc.Send((byte)FType.SwitchToPanel, 1);
 						Assert.NotNull(pc.Wait(FType.ExListSwitchPlayer));
+
+						// A lost connection ends the read thread.
+						pc.Dispose();
+						Assert.True(Until(() => !Get<Thread>(g.GComm, "BTThread").IsAlive, 2000));
 					}
 				}
 				finally { Environment.SetEnvironmentVariable("GREMOTE_BT", null); }

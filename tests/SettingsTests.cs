@@ -94,7 +94,7 @@ namespace GRemote.Tests
 		[Fact]
 		public void FindListsAnsweringServersAndBluetoothServicesAndAddKeepsTheType()
 		{
-			Environment.SetEnvironmentVariable("GREMOTE_BT", "00A0C6112233=127.0.0.1:5657=Desk BT;112233445566==Phone");
+			Environment.SetEnvironmentVariable("GREMOTE_BT", "00A0C6112233=127.0.0.1:5657=Desk BT;112233445566==Phone;00A0C6445566=127.0.0.1:5657=Laptop BT");
 			TcpListener service = new TcpListener(IPAddress.Loopback, 5657);
 			service.Start();
 			bool searching = true;
@@ -122,8 +122,9 @@ namespace GRemote.Tests
 					Call(add, "btSearch_Click", null, EventArgs.Empty);
 					searching = false;
 					ArrayList found = Get<ArrayList>(add, "SearchList");
-					Assert.Equal(3, found.Count);
-					Assert.Equal(3, List(add).Items.Count);
+					Assert.Equal(4, found.Count);
+					Assert.Equal(4, List(add).Items.Count);
+					Assert.Equal("Laptop BT", ((sProfile)found[3]).Name);
 					sProfile pc = (sProfile)found[0], auto = (sProfile)found[1], bt = (sProfile)found[2];
 					Assert.Equal(new[] { "127.0.0.1", "PC1", "00:11:22:33:44:55" }, new[] { pc.Address, pc.Name, pc.Mac });
 					Assert.Equal(new[] { "auto", "AutoPC" }, new[] { auto.Address, auto.Name });
@@ -214,8 +215,9 @@ namespace GRemote.Tests
 		public void SkinsAreListedPreviewedWithTheirFitAndApplied()
 		{
 			string skins = Path.Combine(Path.GetDirectoryName(typeof(GRemote).Assembly.Location), "skins");
-			string[] made = { Path.Combine(skins, "VGA"), Path.Combine(skins, "WQVGA") };
+			string[] made = { Path.Combine(skins, "VGA"), Path.Combine(skins, "WQVGA"), Path.Combine(skins, "NoPreview") };
 			Size[] sizes = { new Size(480, 640), new Size(240, 400) };
+			Directory.CreateDirectory(made[2]);
 			for (int i = 0; i < 2; i++)
 			{
 				Directory.CreateDirectory(made[i]);
@@ -233,9 +235,9 @@ namespace GRemote.Tests
 					Profiles p = OpenSettings(out welcome);
 					TapRow(p, 3);
 					TouchListBox list = List(p);
-					Assert.Equal(3, list.Items.Count);
-					int vga = -1, wqvga = -1;
-					for (int i = 0; i < 3; i++)
+					Assert.Equal(4, list.Items.Count);
+					int vga = -1, wqvga = -1, none = -1;
+					for (int i = 0; i < 4; i++)
 					{
 						string name = Get<string>(list.Items[i], "Text");
 						if (name == "QVGA")
@@ -245,8 +247,14 @@ namespace GRemote.Tests
 						}
 						if (name == "VGA") vga = i;
 						if (name == "WQVGA") wqvga = i;
+						if (name == "NoPreview") none = i;
 					}
 					Label info = Get<Label>(p, "labSkinInfo"), device = Get<Label>(p, "labThisDevice");
+
+					// A skin without 0.png is previewed with no picture.
+					TapRow(p, none);
+					Assert.Null(Get<PictureBox>(p, "pbPreview").Image);
+					SessionTests.Press(Get<Control>(p, "btLeft"));
 
 					TapRow(p, wqvga);
 					Assert.Equal(new Size(240, 400), Get<PictureBox>(p, "pbPreview").Image.Size);

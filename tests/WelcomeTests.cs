@@ -76,6 +76,10 @@ namespace GRemote.Tests
 				Assert.Equal("Desk (IP:127.0.0.1)", edit.Text);
 				Call(Get<Control>(w, "cbLeft"), "OnClick", EventArgs.Empty);
 				Assert.Equal("Laptop (IP:10.0.0.7)", edit.Text);
+
+				// With no Default stored the first profile is the one selected.
+				Registry.CurrentUser.CreateSubKey("SOFTWARE\\GRemote").DeleteValue("Default");
+				Assert.Equal("Desk (IP:127.0.0.1)", Get<Control>(ShowWelcome(), "cbEdit").Text);
 			});
 		}
 

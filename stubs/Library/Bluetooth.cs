@@ -100,6 +100,16 @@ namespace InTheHand.Net.Sockets
 	public class BluetoothClient
 	{
 		private TcpClient client;
+		private bool closed;
+
+		/// <summary>
+		/// Fails, as on a phone without a Bluetooth stack, when no device is in range.
+		/// </summary>
+		public BluetoothClient()
+		{
+			if (BluetoothDevices.InRange().Count == 0)
+				throw new PlatformNotSupportedException("No Bluetooth radio");
+		}
 
 		public bool Connected
 		{
@@ -123,10 +133,12 @@ namespace InTheHand.Net.Sockets
 
 		/// <summary>
 		/// Reaches the device's service over TCP; fails for a device that is not in range or has
-		/// no service.
+		/// no service, and once the client is closed.
 		/// </summary>
 		public void Connect(BluetoothEndPoint remoteEP)
 		{
+			if (closed)
+				throw new ObjectDisposedException(GetType().FullName);
 			foreach (string[] device in BluetoothDevices.InRange())
 			{
 				if (long.Parse(device[0], System.Globalization.NumberStyles.HexNumber) != remoteEP.Address.Value || device[1].Length == 0)
@@ -146,6 +158,7 @@ namespace InTheHand.Net.Sockets
 
 		public void Close()
 		{
+			closed = true;
 			if (client != null)
 				client.Close();
 		}

@@ -464,7 +464,8 @@ namespace GRemote
 
 			if (gremote != null)
 			{
-				if (gremote.ProfileIdx != -1)
+				// Settings may have deleted the profile last used.
+				if (gremote.ProfileIdx != -1 && gremote.ProfileIdx < TabProfiles.Count)
 				{
 					// The password is read again for the profile last used, because it may have
 					// changed in settings. The entry is replaced at the same index so the order

@@ -156,6 +156,8 @@ namespace GRemote.Tests
 				Profiles(computers);
 				Welcome welcome;
 				Profiles p = OpenSettings(out welcome);
+				welcome.gremote = new GRemote("10.0.0.7", "PC7", "", 1, false);
+				welcome.gremote.ProfileIdx = 7;
 				TapRow(p, 1);
 				Assert.Equal(8, List(p).Items.Count);
 				TapRow(p, 0);
@@ -180,6 +182,12 @@ namespace GRemote.Tests
 				Assert.Equal("PC2", ((sProfile)left[0]).Name);
 				Assert.True(((sProfile)left[0]).iSdefault);
 				Assert.Equal(5, List(p).Items.Count);
+
+				// Welcome comes back, and is activated, without the profile last used.
+				SessionTests.Press(Get<Control>(p, "btLeft"));
+				Assert.True(Until(() => Form.ActiveForm == welcome));
+				Call(welcome, "OnActivated", EventArgs.Empty);
+				Assert.Equal("PC2 (IP:10.0.0.2)", Get<Control>(welcome, "cbEdit").Text);
 			});
 		}
 

@@ -341,19 +341,20 @@ namespace GRemote
 				btAdd.ForeColor = Color.DimGray;
 			}
 
-			if (edName.Text == HintName)
+			// A new font is made only when the field switches between its hint and a real text.
+			if (edName.Text == HintName && edName.Font.Bold)
 				edName.Font = new Font(edName.Font.Name, edName.Font.Size, FontStyle.Regular);
-			else
+			else if (edName.Text != HintName && !edName.Font.Bold)
 				edName.Font = new Font(edName.Font.Name, edName.Font.Size, FontStyle.Bold);
 
-			if (edMac.Text == HintMac)
+			if (edMac.Text == HintMac && edMac.Font.Bold)
 				edMac.Font = new Font(edMac.Font.Name, edMac.Font.Size, FontStyle.Regular);
-			else
+			else if (edMac.Text != HintMac && !edMac.Font.Bold)
 				edMac.Font = new Font(edMac.Font.Name, edMac.Font.Size, FontStyle.Bold);
 
-			if (edIP.Text == HintAddress)
+			if (edIP.Text == HintAddress && edIP.Font.Bold)
 				edIP.Font = new Font(edIP.Font.Name, edIP.Font.Size, FontStyle.Regular);
-			else
+			else if (edIP.Text != HintAddress && !edIP.Font.Bold)
 				edIP.Font = new Font(edIP.Font.Name, edIP.Font.Size, FontStyle.Bold);
 	
 		}

@@ -68,12 +68,12 @@ namespace GRemote
             // The text starts after an icon column as wide as the row is high.
             int textX = Height+2;
             
-            System.Drawing.Rectangle sizetext = new Rectangle(0, 0, rect.Width - textX, 300);
+            System.Drawing.Rectangle textArea = new Rectangle(0, 0, rect.Width - textX, 300);
             System.Drawing.Rectangle boundingrect = new Rectangle(0, 0, 10024, 300);
 
 
-            SizeF sizef = g.MeasureString(text, font, boundingrect.Size);
-            SizeF sizef2 = g.MeasureString(text, font, sizetext.Size);
+            SizeF lineSize = g.MeasureString(text, font, boundingrect.Size);
+            SizeF wrappedSize = g.MeasureString(text, font, textArea.Size);
 
 
            
@@ -82,17 +82,17 @@ namespace GRemote
 
             int textY;
 
-            if (sizef2.Height == sizef.Height) {
-                textY = (int)(Height - (sizef2.Height)) / 2 + 1;
+            if (wrappedSize.Height == lineSize.Height) {
+                textY = (int)(Height - (wrappedSize.Height)) / 2 + 1;
             } else {
-                textY = (int)(Height - (sizef.Height*2)) / 2 + 1;
+                textY = (int)(Height - (lineSize.Height*2)) / 2 + 1;
             }
             
                    
 
             
             // Two line heights cap the wrapped text at two lines.
-            Rectangle drawingboundingrect = new Rectangle(textX, rect.Y + textY, rect.Width - textX, (int)(sizef.Height) * 2);
+            Rectangle drawingboundingrect = new Rectangle(textX, rect.Y + textY, rect.Width - textX, (int)(lineSize.Height) * 2);
            
             
             g.DrawString(text, font, brush, drawingboundingrect);

@@ -1403,16 +1403,15 @@ namespace GRemote {
 				if(ExListType == tExListType.ExListTypeWinamp && WinampTrack != null && WinampTrack.Length > 0) {
 					string rolled, final;
 					if(WinampAddTime) {
-						int len, cur;
-						// Despite the variable names, len holds minutes and cur holds seconds
-						// here, so 185 s gives 03:05. The next pair swaps roles the same way.
-						len = WinampTrackLen / 60;
-						cur = WinampTrackLen % 60;
-						string txt_len = String.Format("{0:00}:{1:00}", len, cur);
+						int min, sec;
+						// Minutes and seconds, so 185 s gives 03:05.
+						min = WinampTrackLen / 60;
+						sec = WinampTrackLen % 60;
+						string txt_len = String.Format("{0:00}:{1:00}", min, sec);
 
-						cur = WinampTrackPos / 60;
-						len = WinampTrackPos % 60;
-						string txt_pos = String.Format("{0:00}:{1:00}", cur, len);
+						min = WinampTrackPos / 60;
+						sec = WinampTrackPos % 60;
+						string txt_pos = String.Format("{0:00}:{1:00}", min, sec);
 						
 						final = String.Format("{0} {1}/{2} *** ", WinampTrack, txt_pos, txt_len);
 					} else

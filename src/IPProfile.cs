@@ -251,75 +251,74 @@ namespace GRemote
 
 		private void FindUDPRecive(object sender, ReceivedEventArgs e)
 		{
-			string st1, st2, st3;
+			string text, address, name;
 
-			string[] stt;
-			string[] stt2;
+			string[] parts;
 
-			string m = "";
+			string mac = "";
 			byte[] data = e.Data;
 
 			// The first byte is the reply type; the rest is ASCII, either "name" or
-			// "name!password". A '!' at index 0 is not treated as a separator, so the whole text
+			// "name!mac". A '!' at index 0 is not treated as a separator, so the whole text
 			// becomes the name.
 			if (data[0] == System.Convert.ToByte(FType.EchoSearchRes))
 			{
-				st1 = e.RemoteHost.ToString();
+				text = e.RemoteHost.ToString();
 				// RemoteHost is expected in "host:port" form; only the part before the first ':'
 				// is kept as the address.
-				st2 = st1.Substring(0, st1.IndexOf(':'));
-				st1 = System.Text.Encoding.ASCII.GetString(data, 1, e.Len - 1);
-				if (st1.IndexOf('!') > 0)
+				address = text.Substring(0, text.IndexOf(':'));
+				text = System.Text.Encoding.ASCII.GetString(data, 1, e.Len - 1);
+				if (text.IndexOf('!') > 0)
 				{
-					stt = st1.Split(new char[] { '!' });
-					st3 = stt[0];
-					m = stt[1];
+					parts = text.Split(new char[] { '!' });
+					name = parts[0];
+					mac = parts[1];
 				}
 				else
 				{
-					st3 = st1;
+					name = text;
 				}
 
 				// Each broadcast can draw a new reply from the same computer, so an entry with the
 				// same address and name is dropped.
 				for (int i = 0; i < SearchList.Count; i++)
-					if ((((sProfile)SearchList[i]).Address == st2) && (((sProfile)SearchList[i]).Name == st3))
+					if ((((sProfile)SearchList[i]).Address == address) && (((sProfile)SearchList[i]).Name == name))
 						return;
 
 				sProfile newProfile = new sProfile();
-				newProfile.Address = st2;
-				newProfile.Name = st3;
-				newProfile.Mac = m;
+				newProfile.Address = address;
+				newProfile.Name = name;
+				newProfile.Mac = mac;
 				newProfile.isIP = 1;
 				SearchList.Add(newProfile);
 			}
 
 			if (data[0] == System.Convert.ToByte(FType.EchoSearchResAuto))
 			{
-				st1 = e.RemoteHost.ToString();
-				st2 = st1.Substring(0, st1.IndexOf(':'));
-				st1 = System.Text.Encoding.ASCII.GetString(data, 1, e.Len - 1);
-				if (st1.IndexOf('!') > 0)
+				text = e.RemoteHost.ToString();
+				address = text.Substring(0, text.IndexOf(':'));
+				text = System.Text.Encoding.ASCII.GetString(data, 1, e.Len - 1);
+				if (text.IndexOf('!') > 0)
 				{
-					stt2 = st1.Split(new char[] { '!' });
-					st3 = stt2[0];
-					m = stt2[1];
+					parts = text.Split(new char[] { '!' });
+					name = parts[0];
+					mac = parts[1];
 				}
 				else
 				{
-					st3 = st1;
+					name = text;
 				}
 
 				// Auto replies all share the address "auto", so duplicates are matched by name
 				// alone.
 				for (int i = 0; i < SearchList.Count; i++)
-					if ((((sProfile)SearchList[i]).Address == "auto") && (((sProfile)SearchList[i]).Name == st3))
+					if ((((sProfile)SearchList[i]).Address == "auto") && (((sProfile)SearchList[i]).Name == name))
 						return;
 
 				sProfile newProfile = new sProfile();
 				newProfile.Address = "auto";
-				newProfile.Name = st3;
-				newProfile.Mac = m;
+				newProfile.Name = name;
+				newProfile.Mac = mac;
 				newProfile.isIP = 1;
 				SearchList.Add(newProfile);
 			}
@@ -397,7 +396,7 @@ namespace GRemote
 					bt = 1;
 
 				string mac = "";
-				// The hint text is never saved; an untouched password field becomes "".
+				// The hint text is never saved; an untouched MAC field becomes "".
 				if (edMac.Text != HintMac)
 					mac = edMac.Text;
 

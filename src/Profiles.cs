@@ -186,9 +186,9 @@ namespace GRemote
             if (Directory.Exists(SkinPath))
             {
                 string filename;
-                String[] HasFiles;
-                HasFiles = Directory.GetDirectories(SkinPath);
-                foreach (string f in HasFiles)
+                String[] SkinDirs;
+                SkinDirs = Directory.GetDirectories(SkinPath);
+                foreach (string f in SkinDirs)
                 {
                     // The name is the folder path with the skins prefix removed, which is the same
                     // form that is stored under Skin in the registry.
@@ -332,17 +332,17 @@ namespace GRemote
             if (!Directory.Exists(Path.GetDirectoryName(ass.Location) + "/skins/")) return "";
 
             string picfile, maskfile;
-            string matched_veryfast = "";
+            string candidate = "";
             string matched = "";
             double scr_ratio, img_ratio;
-            string[] HasFiles;
-            HasFiles = Directory.GetDirectories(Path.GetDirectoryName(ass.Location)
+            string[] SkinDirs;
+            SkinDirs = Directory.GetDirectories(Path.GetDirectoryName(ass.Location)
                 + "/skins/");
 
-            scr_ratio = (double)(this.Height);
+            scr_ratio = this.Height;
             scr_ratio /= this.Width;
 
-            foreach (string f in HasFiles)
+            foreach (string f in SkinDirs)
             {
                 picfile = f + "/0.png";
                 maskfile = f + "/0-mask.png";
@@ -368,13 +368,13 @@ namespace GRemote
                     // match, and only in the same orientation.
                     if (img_ratio == scr_ratio)
                     {
-                        matched_veryfast = f;
+                        candidate = f;
                     }
                 }
             }
 
-            if (matched.Length <= 0 && matched_veryfast.Length > 0)
-                matched = matched_veryfast + "/";
+            if (matched.Length <= 0 && candidate.Length > 0)
+                matched = candidate + "/";
 
             String skinname;
             if (Directory.Exists(matched))
@@ -867,26 +867,26 @@ namespace GRemote
 
             ProfilesList.UpdateList(AnimationDirection.Left);
             pbPreview.Visible = true;
-            string s1, s2;
-            double src;
-            double img;
-            src = (double)(this.Height);
-            src /= this.Width;
-            img = (double)(skin.Height);
-            img /= skin.Width;
+            string deviceName, skinName;
+            double scr_ratio;
+            double img_ratio;
+            scr_ratio = this.Height;
+            scr_ratio /= this.Width;
+            img_ratio = skin.Height;
+            img_ratio /= skin.Width;
 
-            s1 = GetDisplayName(this.Height, this.Width);
-            s2 = GetDisplayName(skin.Height, skin.Width);
+            deviceName = GetDisplayName(this.Height, this.Width);
+            skinName = GetDisplayName(skin.Height, skin.Width);
 
             // If the display names match, no note is shown. If the names differ but the proportion
             // matches, a grey note says the skin should work. If the proportion differs, a red
             // note is shown.
-            if (s2 != s1)
+            if (skinName != deviceName)
             {
-                if (img == src)
+                if (img_ratio == scr_ratio)
                 {
-                    labSkinInfo.Text = "Designed for " + s2 + " display, but";
-                    labThisDevice.Text = "should work on this (" + s1 + ") device.";
+                    labSkinInfo.Text = "Designed for " + skinName + " display, but";
+                    labThisDevice.Text = "should work on this (" + deviceName + ") device.";
                     labSkinInfo.Visible = true;
                     labThisDevice.Visible = true;
                     labSkinInfo.ForeColor = Color.DimGray;
@@ -894,8 +894,8 @@ namespace GRemote
                 }
                 else
                 {
-                    labSkinInfo.Text = "Designed for " + s2 + " display,";
-                    labThisDevice.Text = "but device has a " + s1 + ".";
+                    labSkinInfo.Text = "Designed for " + skinName + " display,";
+                    labThisDevice.Text = "but device has a " + deviceName + ".";
                     labSkinInfo.Visible = true;
                     labThisDevice.Visible = true;
                     labSkinInfo.ForeColor = Color.Red;

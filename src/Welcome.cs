@@ -681,8 +681,8 @@ namespace GRemote
 
 		private void wolButton_Click(object sender, System.EventArgs e)
 		{
-			WOL mago = new WOL(((sProfile)TabProfiles[ProfilesIdx]).Address, ((sProfile)TabProfiles[ProfilesIdx]).Mac);
-			mago.SendMagic();
+			WOL wol = new WOL(((sProfile)TabProfiles[ProfilesIdx]).Address, ((sProfile)TabProfiles[ProfilesIdx]).Mac);
+			wol.SendMagic();
 		}
 	} //class
 }

@@ -706,8 +706,8 @@ namespace GRemote {
 				Bitmap topimg = new Bitmap(Applets[ActivePanel].TopImg);
 				// The title bar takes the top image's size times ImgDiv. The list fills the height
 				// minus twice the bar, so a 640 px screen with a 78 px bar leaves 484 px.
-				ExListTitle.Height = (int)((float)topimg.Height * ImgDiv);
-				ExListTitle.Width = (int)((float)topimg.Width * ImgDiv);
+				ExListTitle.Height = (int)(topimg.Height * ImgDiv);
+				ExListTitle.Width = (int)(topimg.Width * ImgDiv);
 				Image oldTitle = ExListTitle.BackgroundImage;
 				ExListTitle.BackgroundImage = ResizeBmp(topimg, ExListTitle.Width, ExListTitle.Height);
 				oldTitle.Dispose();
@@ -732,8 +732,8 @@ namespace GRemote {
 
 				// Load scaled applet bg
 				Bitmap topimg = new Bitmap(Applets[ActivePanel].TopImg);
-				ExListTitle.Height = (int)((float)topimg.Height * ImgDiv);
-				ExListTitle.Width = (int)((float)topimg.Width * ImgDiv);
+				ExListTitle.Height = (int)(topimg.Height * ImgDiv);
+				ExListTitle.Width = (int)(topimg.Width * ImgDiv);
 				Image oldTitle = ExListTitle.BackgroundImage;
 				ExListTitle.BackgroundImage = ResizeBmp(topimg, ExListTitle.Width, ExListTitle.Height);
 				oldTitle.Dispose();

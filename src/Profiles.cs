@@ -95,7 +95,7 @@ namespace GRemote
             SkinsIcon = AlphaImage.FromByteArray(Properties.Resources.skins);
             AboutIcon = AlphaImage.FromByteArray(Properties.Resources.about);
 
-            if (this.CurrentAutoScaleDimensions.Height == (int)192)
+            if (this.CurrentAutoScaleDimensions.Height == 192)
             {
                 ItemHeight = 80;
                 Background = AlphaImage.FromByteArray(Properties.Resources.profileBackground);
@@ -110,7 +110,7 @@ namespace GRemote
                 CheckboxIcon = AlphaImage.FromByteArray(Properties.Resources.ptaszek_small);
                 CheckboxUnIcon = AlphaImage.FromByteArray(Properties.Resources.ptaszek_small_un);
 
-                if (this.CurrentAutoScaleDimensions.Height == (int)128)
+                if (this.CurrentAutoScaleDimensions.Height == 128)
                     ItemHeight = 50;
                 else
                     ItemHeight = 40;
@@ -360,7 +360,7 @@ namespace GRemote
                         break; //the first with exact match
                     }
 
-                    img_ratio = (double)(bitmap.Height);
+                    img_ratio = bitmap.Height;
                     img_ratio /= bitmap.Width;
                     bitmap.Dispose();
 
@@ -469,7 +469,7 @@ namespace GRemote
         #region Resize
         private void Profiles_Resize(object sender, EventArgs e)
         {
-            btLeft.Width = (int)(this.Width / 2);
+            btLeft.Width = this.Width / 2;
             btRight.Left = btLeft.Width;
             btRight.Width = btLeft.Width;
             btLeft.Top = this.Height - btLeft.Height;

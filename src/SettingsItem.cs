@@ -77,7 +77,7 @@ namespace GRemote {
                 Rectangle r = new Rectangle(0, 0, Width, Height);
                 BackgroundImage.Draw(g, r);
 
-                drawText(g, rect, textLeftPos, Text, TextFont, Color.Black);
+                drawText(g, rect, textLeftPos, Text, TextFont, TextFontColor);
                 drawSubText(g, rect, textLeftPos, SubText, SubTextFont, SubTextFontColor);
             }
 

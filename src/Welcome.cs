@@ -319,8 +319,6 @@ namespace GRemote
 
 		private void Welcome_Load(object sender, System.EventArgs e)
 		{
-			int hw;
-
 			Util.GetForegroundWindow();
 			ScreenMode ScrMod = new ScreenMode();
 
@@ -334,9 +332,8 @@ namespace GRemote
 				case 320:
 					this.Tlo.Width = 320;
 					this.Tlo.Height = 462;
-					hw = this.Height;
 					// On a 320x240 landscape screen, the controls are moved up to fit.
-					if (hw == 240)
+					if (this.Height == 240)
 					{
 						this.Tlo.Top = -50;
 						cbEdit.Top = 75;

@@ -229,7 +229,7 @@ namespace GRemote {
 
                 if (RecvBytes == 0)
                     break;
-                if (RecvBytes > 0 && OnDataReceived != null)
+                if (OnDataReceived != null)
                     OnDataReceived(null, new ReceivedEventArgs(null, RecvData, RecvBytes));
             }
         }

@@ -190,8 +190,6 @@ namespace GRemote
 						// failure skips the device without a message.
 						bluetoothClient.Connect(new InTheHand.Net.BluetoothEndPoint(addr, new Guid("{71D47FA1-87B6-4629-AB78-52656d6f7465}")));
 
-						bluetoothClient.Close();
-
 						SearchList.Add(p);
 					}
 					catch 
@@ -199,7 +197,8 @@ namespace GRemote
 					}
 					finally
 					{
-						// A closed client cannot connect again, so the next device gets a new one.
+						// The client is closed after each try; a closed client cannot connect again, so
+						// the next device gets a new one.
 						bluetoothClient.Close();
 						bluetoothClient = new InTheHand.Net.Sockets.BluetoothClient();
 					}
